@@ -1,0 +1,42 @@
+using System.Xml.Serialization;
+
+namespace DataModel
+{
+    /// <summary>
+    /// An emission source at one location. Point and MCS sources are plain Sources; area and
+    /// line sources have their own classes, which the project XML carries by type.
+    /// </summary>
+    [XmlInclude(typeof(AreaSource))]
+    [XmlInclude(typeof(LineSource))]
+    public class Source : ModelBase
+    {
+        private string m_id;
+
+        public Source()
+        {
+        }
+
+        public Source(SourceType sourceType, Coordinate coordinate)
+        {
+            SourceType = sourceType;
+            Coordinate = coordinate;
+        }
+
+        public string ID
+        {
+            get { return m_id; }
+            set
+            {
+                if (m_id == value)
+                    return;
+
+                m_id = value;
+                OnPropertyChanged("ID");
+            }
+        }
+
+        public SourceType SourceType { get; set; }
+
+        public Coordinate Coordinate { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace DataModel
+{
+    public enum SourceType
+    {
+        Point,
+        Area,
+        MCS,
+        Line
+    }
+
+    public enum AreaSourceType
+    {
+        Polygon,
+        Circle
+    }
+}
