@@ -57,7 +57,7 @@ namespace belteFen.Views
         /// </summary>
         public static readonly DependencyProperty MapProviderProperty =
             DependencyProperty.Register("MapProvider", typeof(MapProvider), typeof(GridMapView),
-                new UIPropertyMetadata(MapProvider.Google, OnMapProviderChanged));
+                new UIPropertyMetadata(MapProvider.GOOGLE_HYBRID, OnMapProviderChanged));
 
         public static readonly DependencyProperty GridViewModelProperty =
             DependencyProperty.Register("GridViewModel", typeof(GridViewModel), typeof(GridMapView),
@@ -191,25 +191,25 @@ namespace belteFen.Views
         {
             switch (MapProvider)
             {
-                case MapProvider.Google:
+                case MapProvider.GOOGLE_HYBRID:
                     gmapControl.MapProvider = GMap.NET.MapProviders.GoogleHybridMapProvider.Instance;
                     break;
-                case MapProvider.Bing:
+                case MapProvider.BING:
                     gmapControl.MapProvider = GMap.NET.MapProviders.BingHybridMapProvider.Instance;
                     break;
-                case MapProvider.Yahoo:
+                case MapProvider.YAHOO:
                     gmapControl.MapProvider = GMap.NET.MapProviders.YahooHybridMapProvider.Instance;
                     break;
-                case MapProvider.OpenStreetMap:
+                case MapProvider.OPEN_STREET_MAP_QUEST:
                     gmapControl.MapProvider = GMap.NET.MapProviders.OpenStreetMapQuestHybridProvider.Instance;
                     break;
-                case MapProvider.NearMap:
+                case MapProvider.NEAR:
                     gmapControl.MapProvider = GMap.NET.MapProviders.NearHybridMapProvider.Instance;
                     break;
-                case MapProvider.Ovi:
+                case MapProvider.OVI:
                     gmapControl.MapProvider = GMap.NET.MapProviders.OviHybridMapProvider.Instance;
                     break;
-                case MapProvider.WikiMapia:
+                case MapProvider.WIKI_MAPIA:
                     gmapControl.MapProvider = GMap.NET.MapProviders.WikiMapiaMapProvider.Instance;
                     break;
                 default:

@@ -64,7 +64,7 @@ namespace belteFen.Views
         /// matching Google hybrid provider itself.
         /// </summary>
         public static readonly DependencyProperty MapProviderProperty =
-            DependencyProperty.Register("MapProvider", typeof(MapProvider), typeof(SourcesMapView), new UIPropertyMetadata(MapProvider.GoogleHybrid, OnMapProviderChanged));
+            DependencyProperty.Register("MapProvider", typeof(MapProvider), typeof(SourcesMapView), new UIPropertyMetadata(MapProvider.GOOGLE_HYBRID, OnMapProviderChanged));
 
         private static void OnMapProviderChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
@@ -145,25 +145,25 @@ namespace belteFen.Views
         {
             switch (MapProvider)
             {
-                case MapProvider.GoogleHybrid:
+                case MapProvider.GOOGLE_HYBRID:
                     gmapControl.MapProvider = GoogleHybridMapProvider.Instance;
                     break;
-                case MapProvider.BingHybrid:
+                case MapProvider.BING:
                     gmapControl.MapProvider = BingHybridMapProvider.Instance;
                     break;
-                case MapProvider.YahooHybrid:
+                case MapProvider.YAHOO:
                     gmapControl.MapProvider = YahooHybridMapProvider.Instance;
                     break;
-                case MapProvider.OpenStreetHybrid:
+                case MapProvider.OPEN_STREET_MAP_QUEST:
                     gmapControl.MapProvider = OpenStreetMapQuestHybridProvider.Instance;
                     break;
-                case MapProvider.NearHybrid:
+                case MapProvider.NEAR:
                     gmapControl.MapProvider = NearHybridMapProvider.Instance;
                     break;
-                case MapProvider.OviHybrid:
+                case MapProvider.OVI:
                     gmapControl.MapProvider = OviHybridMapProvider.Instance;
                     break;
-                case MapProvider.WikiMapia:
+                case MapProvider.WIKI_MAPIA:
                     gmapControl.MapProvider = WikiMapiaMapProvider.Instance;
                     break;
                 default:
@@ -313,10 +313,6 @@ namespace belteFen.Views
             Redraw();
         }
 
-        /// <summary>
-        /// Reads SourcesViewModel.CurrentProject without a null check when SelectedSourceType is
-        /// Line.
-        /// </summary>
         private void Redraw()
         {
             // Redraw sources
@@ -334,7 +330,7 @@ namespace belteFen.Views
 
             // In line mode every line source goes into sourcesToDevisualise. Otherwise only the
             // selected source goes in, or none.
-            if (SourcesViewModel.SelectedSourceType == SourceType.Line)
+            if (SourcesViewModel.SelectedSourceType == SourceType.Line && SourcesViewModel.CurrentProject != null)
             {
                 sourcesToDevisualise.AddRange(SourcesViewModel.CurrentProject.Sources.Where(p => p is LineSource));
             }
