@@ -572,12 +572,12 @@ namespace belteFen.ViewModels
                     };
 
                     DataRow row = table.NewRow();
-                    row["MinX"] = this.Corners[0].Easting.ToString("#.00");
+                    row["MinX"] = this.VerticalGridLines[0].Item1.Easting.ToString("#.00");
                     // Vertical lines are spaced along X, so X takes SpacingVertical. NumLines
                     // stores intervals, for example 5 lines are written as 4.
                     row["SpacingX"] = this.SpacingVertical;
                     row["NumLinesX"] = this.VerticalGridLines.Count - 1;
-                    row["MinY"] = this.Corners[0].Northing.ToString("#.00");
+                    row["MinY"] = this.VerticalGridLines[0].Item1.Northing.ToString("#.00");
                     row["SpacingY"] = this.SpacingHorizontal;
                     row["NumLinesY"] = this.HorizontalGridLines.Count - 1;
                     table.Rows.Add(row);

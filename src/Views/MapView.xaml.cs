@@ -191,7 +191,10 @@ namespace belteFen.Views
         /// </summary>
         private void RegisterSourceListChanges()
         {
-            this.Sources.CollectionChanged += Sources_CollectionChanged;
+            if (this.Sources != null)
+            {
+                this.Sources.CollectionChanged += Sources_CollectionChanged;
+            }
             Redraw();
         }
 
