@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace belteFen
+{
+    public partial class App : Application
+    {
+    }
+}

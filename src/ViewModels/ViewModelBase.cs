@@ -1,0 +1,8 @@
+using DataModel;
+
+namespace belteFen.ViewModels
+{
+    public abstract class ViewModelBase : ModelBase
+    {
+    }
+}

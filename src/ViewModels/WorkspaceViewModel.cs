@@ -1,0 +1,6 @@
+namespace belteFen.ViewModels
+{
+    public abstract class WorkspaceViewModel : ViewModelBase
+    {
+    }
+}
