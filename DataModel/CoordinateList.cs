@@ -6,7 +6,7 @@ namespace DataModel
     /// An ordered list of coordinates. ConnectCoordinates tells the map to join them into a
     /// polygon.
     /// </summary>
-    public class CoordinateList : ModelBase
+    public class CoordinateList
     {
         public CoordinateList()
         {

@@ -10,8 +10,6 @@ namespace DataModel
     [XmlInclude(typeof(LineSource))]
     public class Source : ModelBase
     {
-        private string m_id;
-
         public Source()
         {
         }
@@ -22,18 +20,7 @@ namespace DataModel
             Coordinate = coordinate;
         }
 
-        public string ID
-        {
-            get { return m_id; }
-            set
-            {
-                if (m_id == value)
-                    return;
-
-                m_id = value;
-                OnPropertyChanged("ID");
-            }
-        }
+        public string ID { get; set; }
 
         public SourceType SourceType { get; set; }
 
