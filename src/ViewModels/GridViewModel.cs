@@ -690,6 +690,7 @@ namespace belteFen.ViewModels
                 this.m_excludedGridPoints[i].ID = "P" + (i + 1);
             }
 
+            this.UpdateSelectedGridPoint();
             this.InvokeGridChanged();
             this.UpdateGrid();
         }
