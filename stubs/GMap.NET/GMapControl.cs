@@ -99,9 +99,15 @@ namespace GMap.NET.WindowsForms
 
         public PointLatLng FromLocalToLatLng(int x, int y)
         {
+            return FromPixelOffset(x - Width / 2.0, y - Height / 2.0);
+        }
+
+        // The point that lies dx, dy projection pixels away from Position.
+        private PointLatLng FromPixelOffset(double dx, double dy)
+        {
             MercatorProjection projection = MapProvider.Projection;
-            double pixelX = projection.LongitudeToPixel(Position.Lng, Zoom) + x - Width / 2.0;
-            double pixelY = projection.LatitudeToPixel(Position.Lat, Zoom) + y - Height / 2.0;
+            double pixelX = projection.LongitudeToPixel(Position.Lng, Zoom) + dx;
+            double pixelY = projection.LatitudeToPixel(Position.Lat, Zoom) + dy;
             return new PointLatLng(projection.PixelToLatitude(pixelY, Zoom), projection.PixelToLongitude(pixelX, Zoom));
         }
 
@@ -204,7 +210,7 @@ namespace GMap.NET.WindowsForms
             base.OnMouseMove(e);
             if (m_dragging)
             {
-                Position = FromLocalToLatLng(Width / 2 - (e.X - m_dragFrom.X), Height / 2 - (e.Y - m_dragFrom.Y));
+                Position = FromPixelOffset(m_dragFrom.X - e.X, m_dragFrom.Y - e.Y);
                 m_dragFrom = e.Location;
             }
         }
