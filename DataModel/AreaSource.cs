@@ -3,7 +3,7 @@ using System.Linq;
 namespace DataModel
 {
     /// <summary>
-    /// An area source: a polygon whose first corner is the source's location (its south-west
+    /// An area source: a polygon, one of whose corners is the source's location (its south-west
     /// corner), or a circle of CircleRadius metres around that location.
     /// </summary>
     public class AreaSource : Source
