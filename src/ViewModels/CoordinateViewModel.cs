@@ -89,9 +89,9 @@ namespace belteFen.ViewModels
 
         public void LoadCoordinates(CoordinateList coordinateList)
         {
-            // Clear empties the Coordinates of the previously loaded list itself before switching
-            // to the new one.
-            Clear();
+            // Only the selection is cleared before switching; the previously loaded list keeps its
+            // coordinates.
+            SelectedCoordinate = null;
             CoordinateList = coordinateList;
         }
         
