@@ -428,6 +428,11 @@ namespace belteFen.ViewModels
                     this.m_corners.Insert(1, coordinate);
                     this.SelectedCorner = coordinate;
                 }
+                else
+                {
+                    // Nothing moved, so the grid and its excluded points stay as they are.
+                    return;
+                }
             }
 
             this.DrawGrid();
