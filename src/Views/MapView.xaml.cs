@@ -309,8 +309,12 @@ namespace belteFen.Views
             {
                 this.gmapControl.Overlays.Remove(overlay);
             }            
+            foreach (var overlay in this.m_lineSourcesPolygonOverlays)
+            {
+                this.gmapControl.Overlays.Remove(overlay);
+            }
 
-            if(this.CoordinateViewModel.CoordinateList != null)
+            if(this.CoordinateViewModel != null && this.CoordinateViewModel.CoordinateList != null)
             {
                 var points = new List<PointLatLng>();
 
