@@ -182,6 +182,11 @@ namespace belteFen.Views
         private static void OnSourcesChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
             var mapView = (MapView)dependencyObject;
+            var oldSources = e.OldValue as ObservableCollection<Source>;
+            if (oldSources != null)
+            {
+                oldSources.CollectionChanged -= mapView.Sources_CollectionChanged;
+            }
             mapView.RegisterSourceListChanges();
         }
 
@@ -272,6 +277,12 @@ namespace belteFen.Views
                                                       DependencyPropertyChangedEventArgs e)
         {
             var mapView = (MapView)dependencyObject;
+            var oldViewModel = e.OldValue as CoordinateViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.PropertyChanged -= mapView.CoordinateViewModelPropertyChanged;
+                oldViewModel.OnCoordinateListChanged -= mapView.CoordinateViewModel_OnCoordinateListChanged;
+            }
             mapView.SetCoordinatesViewModel();
         }
 
@@ -280,6 +291,10 @@ namespace belteFen.Views
         /// </summary>
         private void SetCoordinatesViewModel()
         {
+            if (this.CoordinateViewModel == null)
+            {
+                return;
+            }
             this.CoordinateViewModel.PropertyChanged += CoordinateViewModelPropertyChanged;
             this.CoordinateViewModel.OnCoordinateListChanged += CoordinateViewModel_OnCoordinateListChanged;
         }
