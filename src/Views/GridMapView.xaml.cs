@@ -285,9 +285,9 @@ namespace belteFen.Views
 
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
-                // The tolerance is 0.00001 degrees, about 1.1 m of latitude. SingleOrDefault
-                // throws if two excluded points both fall within it.
-                Coordinate pointClicked = GridViewModel.ExcludedGridPoints.SingleOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
+                // The tolerance is 0.00001 degrees, about 1.1 m of latitude. If two excluded
+                // points both fall within it, the first one is selected.
+                Coordinate pointClicked = GridViewModel.ExcludedGridPoints.FirstOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
                 if (pointClicked != null)
                 {
                     GridViewModel.SelectedGridPoint = pointClicked;
@@ -295,9 +295,9 @@ namespace belteFen.Views
                 else
                 {
                     // Corners are checked only when no excluded grid point matched. The same
-                    // tolerance applies, and the same throw occurs if two corners match.
+                    // tolerance and the same first-match rule apply.
                     Coordinate cornerClicked =
-                        GridViewModel.Corners.SingleOrDefault(
+                        GridViewModel.Corners.FirstOrDefault(
                             p =>
                             Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 &&
                             Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);

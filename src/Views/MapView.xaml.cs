@@ -423,9 +423,9 @@ namespace belteFen.Views
             if (e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 // Markers are matched back to coordinates by position within 0.00001 degrees,
-                // about 1.1 m of latitude. SingleOrDefault throws InvalidOperationException if two
-                // coordinates fall within that tolerance of the clicked marker.
-                var coordinate = this.CoordinateViewModel.CoordinateList.Coordinates.SingleOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
+                // about 1.1 m of latitude. If two coordinates fall within that tolerance of the
+                // clicked marker, the first one is selected.
+                var coordinate = this.CoordinateViewModel.CoordinateList.Coordinates.FirstOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
                 if (coordinate != null)
                 {
                     this.CoordinateViewModel.SelectedCoordinate = coordinate;

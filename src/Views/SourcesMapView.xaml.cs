@@ -239,7 +239,7 @@ namespace belteFen.Views
             if (e.Button == MouseButtons.Left)
             {
                 // Test that source point clicked matches a stored source location
-                var source = SourcesViewModel.CurrentProject.Sources.SingleOrDefault(p => Math.Abs(p.Coordinate.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Coordinate.Longitude - item.Position.Lng) < 0.00001);
+                var source = SourcesViewModel.CurrentProject.Sources.FirstOrDefault(p => Math.Abs(p.Coordinate.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Coordinate.Longitude - item.Position.Lng) < 0.00001);
 
                 // With no match the previous selection stays, so the corner test below still runs
                 // against the source that was already selected.
@@ -255,7 +255,7 @@ namespace belteFen.Views
                     var areaSource = (AreaSource)SourcesViewModel.SelectedSource;
 
                     // Test that source point clicked matches a stored source location
-                    var polyPoint = areaSource.PolygonCorners.Coordinates.SingleOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
+                    var polyPoint = areaSource.PolygonCorners.Coordinates.FirstOrDefault(p => Math.Abs(p.Latitude - item.Position.Lat) < 0.00001 && Math.Abs(p.Longitude - item.Position.Lng) < 0.00001);
 
                     if (polyPoint != null)
                     {
