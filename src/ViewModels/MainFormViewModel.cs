@@ -317,21 +317,23 @@ namespace belteFen.ViewModels
                             var project = MapProject.LoadFromXml(fileName);
                             project.ProjectPath = fileName;
                             // The address match ignores case. A null stored address throws, and
-                            // the inner catch then falls through to creating a new project.
+                            // is reported like an unreadable file.
                             if (project.ApplicationSite.Address.ToLower() == address.ToLower())
                             {
                                 CurrentProject = project;
                                 loadedFile = true;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
                             // Load below
+                            MessageBoxHelper.ShowError("Unable to open existing project: " + e.Message);
                         }
                     }
 
                     // A missing file, an unreadable file or a different address all create a new
-                    // project at the same path. It is named from the file name and saved at once.
+                    // project at the same path, named from the file name. It is saved at once only
+                    // where no file exists, so an existing file is replaced only by a later save.
                     if (!loadedFile)
                     {
                         // Create a new project otherwise
@@ -340,7 +342,8 @@ namespace belteFen.ViewModels
                         project.ApplicationSite.Address = address;
                         CurrentProject = project;
 
-                        project.SaveToXml(project.ProjectPath);
+                        if (!File.Exists(fileName))
+                            project.SaveToXml(project.ProjectPath);
                     }
 
                     m_mainForm.SelectSiteTab(siteIndex);
