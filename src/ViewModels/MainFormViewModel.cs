@@ -499,6 +499,9 @@ namespace belteFen.ViewModels
 
         private void OpenExistingProject()
         {
+            // As for a new project, the current one is offered for saving before it is replaced.
+            PromptSave();
+
             try
             {
                 var project = MapProject.LoadFromXml(m_existingProjectPath);
