@@ -453,8 +453,8 @@ namespace belteFen.ViewModels
 
         private bool CanCreateProject()
         {
-            // Enabled only while the chosen folder exists.
-            return Directory.Exists(m_newProjectLocation);
+            // Enabled only while a name is given and the chosen folder exists.
+            return !String.IsNullOrEmpty(m_newProjectName) && Directory.Exists(m_newProjectLocation);
         }
 
         private void CreateProject()
