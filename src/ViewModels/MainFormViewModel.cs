@@ -423,9 +423,9 @@ namespace belteFen.ViewModels
         {
             try
             {
-                // The help file is found from the current working directory, not the executable's
-                // folder. If it cannot be opened, the exception message is shown.
-                Process.Start(Path.Combine(Environment.CurrentDirectory, "Help", Resources.HelpFilename));
+                // The help file is found from the executable's folder, whatever the working
+                // directory. If it cannot be opened, the exception message is shown.
+                Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help", Resources.HelpFilename));
             }
             catch (Exception e)
             {
