@@ -283,11 +283,20 @@ namespace belteFen.Views
         private static void OnSourcesViewModelChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
             var view = (SourcesMapView)dependencyObject;
+            var oldViewModel = dependencyPropertyChangedEventArgs.OldValue as SourcesViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.PropertyChanged -= view.SourcesViewModelOnPropertyChanged;
+            }
             view.SetSourcesViewModel();
         }
 
         private void SetSourcesViewModel()
         {
+            if (SourcesViewModel == null)
+            {
+                return;
+            }
             SourcesViewModel.PropertyChanged += SourcesViewModelOnPropertyChanged;
         }
 
