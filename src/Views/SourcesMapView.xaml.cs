@@ -33,6 +33,10 @@ namespace belteFen.Views
         /// on a marker is not also handled as a map click.
         /// </summary>
         private bool m_ignoreNextMouseClick = false;
+        /// <summary>
+        /// The sources list of the project whose changes are followed, released on a project change.
+        /// </summary>
+        private INotifyCollectionChanged m_sources;
 
         public string Address
         {
@@ -303,13 +307,19 @@ namespace belteFen.Views
         private void SourcesViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
             // Each new project gets its own CollectionChanged subscription so that adding or
-            // removing sources redraws the map.
+            // removing sources redraws the map. The previous project's subscription is dropped.
             if (propertyChangedEventArgs.PropertyName == "CurrentProject")
             {
+                if (m_sources != null)
+                {
+                    m_sources.CollectionChanged -= Sources_CollectionChanged;
+                    m_sources = null;
+                }
                 // Handle case where sources list changes (e.g., source deleted)
                 if (SourcesViewModel.CurrentProject != null)
                 {
                     SourcesViewModel.CurrentProject.Sources.CollectionChanged += Sources_CollectionChanged;
+                    m_sources = SourcesViewModel.CurrentProject.Sources;
                 }
             }
 
