@@ -273,6 +273,7 @@ namespace belteFen.Views
                 string filename = System.IO.Path.Combine(System.Environment.CurrentDirectory, "image.png");
 
                 image.Save(filename);
+                image.Dispose();
             }
         }
 
