@@ -318,6 +318,11 @@ namespace belteFen.Views
         private static void OnGridViewModelChanged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
+            var oldViewModel = dependencyPropertyChangedEventArgs.OldValue as GridViewModel;
+            if (oldViewModel != null)
+            {
+                oldViewModel.OnGridChanged -= ((GridMapView)dependencyObject).GridViewModel_OnGridChanged;
+            }
             ((GridMapView)dependencyObject).SetGridViewModel();
         }
 
@@ -326,8 +331,11 @@ namespace belteFen.Views
         /// </summary>
         private void SetGridViewModel()
         {
-            // The new value must not be null, since the handler is attached unconditionally.
-            GridViewModel.OnGridChanged += GridViewModel_OnGridChanged;
+            // A null value, such as a cleared data context, attaches nothing.
+            if (GridViewModel != null)
+            {
+                GridViewModel.OnGridChanged += GridViewModel_OnGridChanged;
+            }
         }
 
         /// <summary>
