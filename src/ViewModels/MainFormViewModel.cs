@@ -223,52 +223,52 @@ namespace belteFen.ViewModels
         {
             // Each command is created on first read and then cached, so bindings always get the
             // same instance.
-            get { return m_updateRegistrationCommand ?? (m_updateRegistrationCommand = new RelayCommand(paramArrayAttribute => UpdateRegistration(), paramArrayAttribute => CanUpdateRegistration())); }
+            get { return m_updateRegistrationCommand ?? (m_updateRegistrationCommand = new RelayCommand(p => UpdateRegistration(), p => CanUpdateRegistration())); }
         }
 
         public ICommand BrowseNewProjectLocationCommand
         {
-            get { return m_browseNewProjectLocationCommand ?? (m_browseNewProjectLocationCommand = new RelayCommand(paramArrayAttribute => BrowseNewProjectLocation(), paramArrayAttribute => CanBrowseNewProjectLocation())); }
+            get { return m_browseNewProjectLocationCommand ?? (m_browseNewProjectLocationCommand = new RelayCommand(p => BrowseNewProjectLocation(), p => CanBrowseNewProjectLocation())); }
         }
 
         public ICommand CreateProjectCommand
         {
-            get { return m_createProjectCommand ?? (m_createProjectCommand = new RelayCommand(paramArrayAttribute => CreateProject(), paramArrayAttribute => CanCreateProject())); }
+            get { return m_createProjectCommand ?? (m_createProjectCommand = new RelayCommand(p => CreateProject(), p => CanCreateProject())); }
         }
 
         public ICommand BrowseExistingProjectLocationCommand
         {
-            get { return m_browseExistingProjectLocationCommand ?? (m_browseExistingProjectLocationCommand = new RelayCommand(paramArrayAttribute => BrowseExistingProjectLocation(), paramArrayAttribute => CanBrowseExistingProjectLocation())); }
+            get { return m_browseExistingProjectLocationCommand ?? (m_browseExistingProjectLocationCommand = new RelayCommand(p => BrowseExistingProjectLocation(), p => CanBrowseExistingProjectLocation())); }
         }
 
         public ICommand OpenExistingProjectCommand
         {
-            get { return m_openExistingProjectCommand ?? (m_openExistingProjectCommand = new RelayCommand(paramArrayAttribute => OpenExistingProject(), paramArrayAttribute => CanOpenExistingProject())); }
+            get { return m_openExistingProjectCommand ?? (m_openExistingProjectCommand = new RelayCommand(p => OpenExistingProject(), p => CanOpenExistingProject())); }
         }
 
         public ICommand SaveProjectCommand
         {
-            get { return m_saveProjectCommand ?? (m_saveProjectCommand = new RelayCommand(paramArrayAttribute => SaveProject(), paramArrayAttribute => CanSaveProject())); }
+            get { return m_saveProjectCommand ?? (m_saveProjectCommand = new RelayCommand(p => SaveProject(), p => CanSaveProject())); }
         }
 
         public ICommand CloseProjectCommand
         {
-            get { return m_closeProjectCommand ?? (m_closeProjectCommand = new RelayCommand(paramArrayAttribute => CloseProject(), paramArrayAttribute => CanCloseProject())); }
+            get { return m_closeProjectCommand ?? (m_closeProjectCommand = new RelayCommand(p => CloseProject(), p => CanCloseProject())); }
         }
 
         public ICommand ContactCommand
         {
-            get { return m_contactCommand ?? (m_contactCommand = new RelayCommand(paramArrayAttribute => Contact(), paramArrayAttribute => CanContact())); }
+            get { return m_contactCommand ?? (m_contactCommand = new RelayCommand(p => Contact(), p => CanContact())); }
         }
 
         public ICommand HelpCommand
         {
-            get { return m_helpCommand ?? (m_helpCommand = new RelayCommand(paramArrayAttribute => Help(), paramArrayAttribute => CanHelp())); }
+            get { return m_helpCommand ?? (m_helpCommand = new RelayCommand(p => Help(), p => CanHelp())); }
         }
 
         public ICommand UpdateMapCommand
         {
-            get { return m_updateMapCommand ?? (m_updateMapCommand = new RelayCommand(paramArrayAttribute => UpdateAddress(), paramArrayAttribute => CanUpdateAddress())); }
+            get { return m_updateMapCommand ?? (m_updateMapCommand = new RelayCommand(p => UpdateAddress(), p => CanUpdateAddress())); }
         }
 
         public MainFormViewModel(MainForm mainForm)
