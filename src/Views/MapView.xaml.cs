@@ -217,9 +217,8 @@ namespace belteFen.Views
             }
 
             var status = this.gmapControl.SetPositionByKeywords(this.Address);
-            var statusOK = GeoCoderStatusCode.G_GEO_SUCCESS;
             // On a failed geocode the map position and centre marker are left as they were.
-            if (status == statusOK)
+            if (status == GeoCoderStatusCode.G_GEO_SUCCESS)
             {
                 var marker = new GMarkerGoogle(
                     new PointLatLng(this.gmapControl.Position.Lat, gmapControl.Position.Lng),
