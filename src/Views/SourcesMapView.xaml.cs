@@ -344,14 +344,14 @@ namespace belteFen.Views
                 polygonSelectedCoordinate = SourcesViewModel.PolygonCoordinateViewModel.SelectedCoordinate;
             }
 
-            // Determine sources to devisualise
-            var sourcesToDevisualise = new List<Source>();
+            // Determine the sources to draw
+            var sourcesToDraw = new List<Source>();
 
-            // In line mode every line source goes into sourcesToDevisualise. Otherwise only the
+            // In line mode every line source goes into sourcesToDraw. Otherwise only the
             // selected source goes in, or none.
             if (SourcesViewModel.SelectedSourceType == SourceType.Line && SourcesViewModel.CurrentProject != null)
             {
-                sourcesToDevisualise.AddRange(SourcesViewModel.CurrentProject.Sources.Where(p => p is LineSource));
+                sourcesToDraw.AddRange(SourcesViewModel.CurrentProject.Sources.Where(p => p is LineSource));
             }
             else
             {
@@ -359,11 +359,11 @@ namespace belteFen.Views
 
                 if (selectedSource != null)
                 {
-                    sourcesToDevisualise.Add(selectedSource);
+                    sourcesToDraw.Add(selectedSource);
                 }
             }
 
-            MapDrawer.DrawSources(gmapControl, sourcesToDevisualise, null, m_sourceMarkersOverlay, m_areaSourcesPolygonOverlays, m_lineSourcesPolygonOverlays, polygonSelectedCoordinate, SourcesViewModel.LastLineSourceCoordinate);
+            MapDrawer.DrawSources(gmapControl, sourcesToDraw, null, m_sourceMarkersOverlay, m_areaSourcesPolygonOverlays, m_lineSourcesPolygonOverlays, polygonSelectedCoordinate, SourcesViewModel.LastLineSourceCoordinate);
         }
     }
 }
