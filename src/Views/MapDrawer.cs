@@ -20,7 +20,7 @@ namespace belteFen.Views
         public static void DrawSources(GMapControl gmapControl, IEnumerable<Source> sources,
             Source selectedSource, GMapOverlay sourceMarkersOverlay, List<GMapOverlay> areaSourcesPolygonOverlays,
             List<GMapOverlay> lineSourcesPolygonOverlays, Coordinate selectedAreaSourceCorner = null,
-            Coordinate lastLineSourceCoordinates = null)
+            Coordinate lastLineSourceCoordinate = null)
         {
             sourceMarkersOverlay.Clear();
             foreach (var overlay in areaSourcesPolygonOverlays)
@@ -37,9 +37,9 @@ namespace belteFen.Views
             lineSourcesPolygonOverlays.Clear();
 
             // This draws the point most recently placed for a line source, with no tooltip.
-            if (lastLineSourceCoordinates != null)
+            if (lastLineSourceCoordinate != null)
             {
-                PointLatLng pos = new PointLatLng(lastLineSourceCoordinates.Latitude, lastLineSourceCoordinates.Longitude);
+                PointLatLng pos = new PointLatLng(lastLineSourceCoordinate.Latitude, lastLineSourceCoordinate.Longitude);
                 GPoint p = gmapControl.FromLatLngToLocal(pos);
                 GMarkerGoogle m = new GMarkerGoogle(new PointLatLng(p.X, p.Y), GMarkerGoogleType.red_dot);
                 // The screen point passed to the constructor is replaced here, so the marker sits
