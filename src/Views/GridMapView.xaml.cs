@@ -14,7 +14,6 @@ using Google.Api.Maps.Service.Geocoding;
 using GMap.NET;
 using GMap.NET.WindowsForms;
 using GMap.NET.WindowsForms.Markers;
-using MessageBox = belteFen.Utilities.MessageBoxHelper;
 using belteFen.Utilities;
 
 namespace belteFen.Views
@@ -174,12 +173,12 @@ namespace belteFen.Views
                     }
                     else
                     {
-                        MessageBox.ShowError("Unable to locate address");
+                        MessageBoxHelper.ShowError("Unable to locate address");
                     }
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
-                    MessageBox.ShowError("Unable to locate address");
+                    MessageBoxHelper.ShowError("Unable to locate address");
                 }
             }
         }
