@@ -555,14 +555,14 @@ namespace belteFen.Views
                 double latMin = GridViewModel.HorizontalGridLines.Min(p => p.Item1.Latitude);
                 double latMax = GridViewModel.HorizontalGridLines.Max(p => p.Item2.Latitude);
                 double longMin = GridViewModel.VerticalGridLines.Min(p => p.Item1.Longitude);
-                // Despite the name, this holds the longitude span (width), not the eastern edge.
-                double longMax = GridViewModel.VerticalGridLines.Max(p => p.Item2.Longitude) - longMin;
+                // The longitude span of the grid, from its western to its eastern edge.
+                double width = GridViewModel.VerticalGridLines.Max(p => p.Item2.Longitude) - longMin;
                 // For example, latitudes 51.50 to 51.52 and longitudes -0.12 to -0.10 give top
                 // 51.52, left -0.12, width 0.02 and height 0.02. RectLatLng takes the top-left
                 // corner, so latMin + height is the northern edge.
                 double height = latMax - latMin;
                 // top left lat, top left long, width, height
-                gmapControl.SetZoomToFitRect(new RectLatLng(latMin + height, longMin, longMax, height));
+                gmapControl.SetZoomToFitRect(new RectLatLng(latMin + height, longMin, width, height));
             }
         }
 
