@@ -339,7 +339,7 @@ namespace belteFen.Views
 
         /// <summary>
         /// Whenever the grid changes this function gets invoked. Draw the corners and gridpoints with different
-        /// marker icons. Clear the preivous results.
+        /// marker icons. Clear the previous results.
         /// </summary>
         private void GridViewModel_OnGridChanged()
         {
