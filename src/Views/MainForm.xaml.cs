@@ -4,7 +4,7 @@ using belteFen.ViewModels;
 namespace belteFen.Views
 {
     /// <summary>
-    /// The start window: a Project tab, a Site tab with one inner tab an editor, and a
+    /// The start window: a Project tab, a Site tab with one inner tab per editor, and a
     /// Registration tab last.
     /// </summary>
     public partial class MainForm : Window
