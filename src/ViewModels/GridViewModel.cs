@@ -43,12 +43,12 @@ namespace belteFen.ViewModels
         private ICommand m_clearGridCommand;
         private ICommand m_addGridPointCommand;
         private ICommand m_removeGridPointCommand;
-        private double m_xStart;
-        private double m_yStart;
-        private double m_xEnd;
-        private double m_yEnd;
-        private int m_numXLines;
-        private int m_numYLines;
+        private double m_latStart;
+        private double m_longStart;
+        private double m_latEnd;
+        private double m_longEnd;
+        private int m_numLatLines;
+        private int m_numLongLines;
 
         #endregion
 
@@ -439,8 +439,8 @@ namespace belteFen.ViewModels
         }
 
         /// <summary>
-        /// Lines are built only when exactly two corners exist. Here x runs along latitude and y
-        /// along longitude, and the corners may be clicked in any order.
+        /// Lines are built only when exactly two corners exist, and the corners may be clicked in
+        /// any order.
         /// </summary>
         private void DrawGrid(bool clearExcludedGridPoints = true)
         {
@@ -456,39 +456,39 @@ namespace belteFen.ViewModels
                     this.m_excludedGridPoints.Clear();
                 }
 
-                this.m_xStart = this.m_corners.Min(p => p.Latitude);
-                this.m_xEnd = this.m_corners.Max(p => p.Latitude);
-                this.m_yStart = this.m_corners.Min(p => p.Longitude);
-                this.m_yEnd = this.m_corners.Max(p => p.Longitude);
+                this.m_latStart = this.m_corners.Min(p => p.Latitude);
+                this.m_latEnd = this.m_corners.Max(p => p.Latitude);
+                this.m_longStart = this.m_corners.Min(p => p.Longitude);
+                this.m_longEnd = this.m_corners.Max(p => p.Longitude);
 
                 //Horizontal Gridlines...              
                 double hSpacing = this.SpacingHorizontal / 6378137.0 * 180 / Math.PI; //Define grid spacing in degrees...
                 // Longitude degrees shrink with cos(latitude), taken at the southern edge. At 45°,
                 // 50 m gives ≈ 0.000449 / 0.7071 ≈ 0.000635° of longitude.
-                double vSpacing = this.SpacingVertical / (6378137.0 * Math.Cos(Math.PI * this.m_xStart/180)) * 180 / Math.PI; //Define grid spacing in degrees...
+                double vSpacing = this.SpacingVertical / (6378137.0 * Math.Cos(Math.PI * this.m_latStart/180)) * 180 / Math.PI; //Define grid spacing in degrees...
 
                 // The count is truncated and the far edge is pulled back onto the last whole
                 // interval. For example, a 0.002° span over 0.000449° gives 4 intervals, so the
                 // edge moves to start + 4 × 0.000449. A span smaller than one spacing gives 0
                 // intervals.
-                this.m_numXLines = (int)((this.m_xEnd - this.m_xStart) / hSpacing);
-                this.m_xEnd = this.m_xStart + this.m_numXLines * hSpacing;
-                this.m_numYLines = (int)((this.m_yEnd - this.m_yStart) / vSpacing);
-                this.m_yEnd = this.m_yStart + this.m_numYLines * vSpacing;
+                this.m_numLatLines = (int)((this.m_latEnd - this.m_latStart) / hSpacing);
+                this.m_latEnd = this.m_latStart + this.m_numLatLines * hSpacing;
+                this.m_numLongLines = (int)((this.m_longEnd - this.m_longStart) / vSpacing);
+                this.m_longEnd = this.m_longStart + this.m_numLongLines * vSpacing;
 
                 // The loop uses <=, so there is always one more line than intervals, even when
                 // there are 0 intervals.
-                for (int i = 0; i <= this.m_numXLines; i++)
+                for (int i = 0; i <= this.m_numLatLines; i++)
                 {
-                    double newLat = this.m_xStart + i * hSpacing;
-                    var line = new Tuple<Coordinate,Coordinate>(new Coordinate(newLat, this.m_yStart), new Coordinate(newLat, this.m_yEnd));
+                    double newLat = this.m_latStart + i * hSpacing;
+                    var line = new Tuple<Coordinate,Coordinate>(new Coordinate(newLat, this.m_longStart), new Coordinate(newLat, this.m_longEnd));
                     this.HorizontalGridLines.Add(line);
                 }
 
-                for (int i = 0; i <= this.m_numYLines; i++)
+                for (int i = 0; i <= this.m_numLongLines; i++)
                 {
-                    double newLong = this.m_yStart + i * vSpacing;
-                    var line = new Tuple<Coordinate, Coordinate>(new Coordinate(this.m_xStart, newLong), new Coordinate(this.m_xEnd, newLong));
+                    double newLong = this.m_longStart + i * vSpacing;
+                    var line = new Tuple<Coordinate, Coordinate>(new Coordinate(this.m_latStart, newLong), new Coordinate(this.m_latEnd, newLong));
                     this.VerticalGridLines.Add(line);
                 }
             }
